@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Input;
+using quameRia.Enderflix.Client.Azure;
+using quameRia.Enderflix.Client.Controller;
+using quameRia.Enderflix.Client.Model;
+using Xamarin.Forms;
+
+namespace quameRia.Enderflix.Client.Forms
+{
+    public partial class FavoritesPage : VideoContentPageBase, ITabbedPage
+    {
+        private FavoritesController _controller;
+        private bool _shouldShowActivityIndicator;
+
+        public FavoritesPage()
+        {
+            this.InitializeComponent();
+            NavigationPage.SetHasNavigationBar(this, false);
+            this.BindingContext = this;
+
+            this._controller = new FavoritesController(MobileService.DefaultInstance);
+            this.Videos = new RangeEnabledObservableCollection<Video>();
+            this.OnClickCommand = new Command<Video>(video =>
+            {
+                video.IsFavorite = !video.IsFavorite;
+                this._controller.OnFavoriteChanged(video);
+                if (!video.IsFavorite)
+                {
+                    this.Videos.Remove(video);
+                }
+            });
+
+            this.OnReportCommand = new Command<Video>(async video =>
+            {
+                var reason = await this.DisplayActionSheet("Why do you wish to report this video?", "Cancel", null,
+                    "Swearing",
+                    "Adult Themes");
+
+                if (reason != "Cancel")
+                {
+                    await this._controller.ReportVideo(video, reason).ContinueWith(arg =>
+                    {
+                        this.Videos.Remove(video);
+                    });
+                }
+            });
+
+            this.VideoListView.ItemSelected += (sender, e) =>
+            {
+                Video video = VideoListView.SelectedItem as Video;
+                VideoPlayerPage videoPayerPage = new VideoPlayerPage();
+                videoPayerPage.Video = video;
+                this.Navigation.PushModalAsync(videoPayerPage);
+            };
+        }
+
+        public ICommand OnReportCommand { get; set; }
+        public ICommand OnClickCommand { get; set; }
+        public RangeEnabledObservableCollection<Video> Videos { get; set; }
+
+        public bool ShouldShowActivityIndicator
+        {
+            get { return this._shouldShowActivityIndicator; }
+            set
+            {
+                this._shouldShowActivityIndicator = value;
+                this.OnPropertyChanged(nameof(this.ShouldShowActivityIndicator));
+            }
+        }
+
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            this.Videos.Clear();
+            this.Videos.InsertRange(this._controller.Favorites);
+            this.VideoListView.ItemsSource = this.Videos;
+        }
+
+        public void TabAppearing()
+        {
+            this._controller.Refresh();
+            this.Videos.Clear();
+            this.Videos.InsertRange(this._controller.Favorites);
+            this.VideoListView.ItemsSource = this.Videos;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace quameRia.Enderflix.Client.Forms
+{
+    public interface IOrientation
+    {
+        Orientation Orientation { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace quameRia.Enderflix.Client.Model
+{
+    public class HashCheck
+    {
+        public bool Result { get; set; }
+    }
+}
