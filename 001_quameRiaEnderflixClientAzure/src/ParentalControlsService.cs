@@ -58,31 +58,31 @@ namespace quameRia.Enderflix.Client.Azure
             {
                 case DayOfWeek.Monday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Monday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Mondays);
                     }
                 case DayOfWeek.Tuesday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Tuesday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Tuesdays);
                     }
                 case DayOfWeek.Wednesday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Wednesday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Wednesdays);
                     }
                 case DayOfWeek.Thursday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Thursday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Thursdays);
                     }
                 case DayOfWeek.Friday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Friday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Fridays);
                     }
                 case DayOfWeek.Saturday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Saturday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Saturdays);
                     }
                 case DayOfWeek.Sunday:
                     {
-                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Sunday);
+                        return Settings.GetTimeLockOutsForDay(ParentalSettings.Day.Sundays);
                     }
                 default:
                     return null;

@@ -25,6 +25,7 @@ namespace quameRia.Enderflix.Client.Controller
 
         public void SaveSettings()
         {
+            this.Service.ParentalControlsService.Settings = this.Settings;
             this.Service.ParentalControlsService.Save();
         }
     }
