@@ -1,3 +1,4 @@
+using System;
 using System.Net.Http;
 using Microsoft.WindowsAzure.MobileServices;
 using quameRia.Enderflix.Client.Azure.Interfaces;
@@ -10,7 +11,7 @@ namespace quameRia.Enderflix.Client.Azure
 
         public MobileServiceBase(string feedType, IStoragePersistence storagePersistence)
         {
-            Client = new MobileServiceClient(ServiceUrl, (HttpMessageHandler[])null);
+            Client = new MobileServiceClient(Environment.GetEnvironmentVariable("ENDERFLIX_SERVICE_URL") ?? ServiceUrl, (HttpMessageHandler[])null);
 
             StoragePersistence = storagePersistence;
 
