@@ -16,7 +16,7 @@ namespace quameRia.Enderflix.Client.Forms
     {
         private readonly string _folder;
 
-        public FileStoragePersistence() : this(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData))
+        public FileStoragePersistence() : this(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create))
         {
         }
 

@@ -1,7 +1,8 @@
 /*
  * Phone platform stand-in, not a real platform: it renders nothing. It runs the UI's main-thread
  * loop with its SynchronizationContext, serves Device.PlatformServices and the system resources, sets
- * the phone idiom, starts App and, as renderers do, makes the pages it shows appear and enables them.
+ * the phone idiom, starts App and, as renderers do, makes the pages it shows (the main page, a selected tab, a
+ * pushed or modal page) appear and enables them.
  */
 using System;
 using System.Collections.Concurrent;
@@ -51,6 +52,20 @@ namespace PhoneHost
                 Application.Current = platform.App = app;
                 app.ModalPushed += (sender, e) => platform.Show(e.Modal);
                 app.ModalPopped += (sender, e) => e.Modal.SendDisappearing();
+                foreach (var navigation in app.MainPage.Descendants().OfType<NavigationPage>())
+                {
+                    navigation.Pushed += (sender, e) => platform.Show(e.Page);
+                    navigation.Popped += (sender, e) => e.Page.SendDisappearing();
+                }
+                if (app.MainPage is TabbedPage tabs)
+                {
+                    var shownTab = tabs.CurrentPage;
+                    tabs.CurrentPageChanged += (sender, e) =>
+                    {
+                        shownTab.SendDisappearing();
+                        platform.Show(shownTab = tabs.CurrentPage);
+                    };
+                }
                 starting?.Invoke(app);
                 app.SendStart();
                 platform.Show(app.MainPage);

@@ -1,0 +1,242 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using PhoneHost;
+using quameRia.Enderflix.Client.Forms;
+using quameRia.Enderflix.Client.Model;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+using static Phone;
+
+/// <summary>The jobs of the screens, through the app's pages on the phone host stand-in.</summary>
+public class PageTests
+{
+    private static ListView List(Page page, string name = "VideoListView") => page.FindByName<ListView>(name);
+
+    private static string[] Ids(IEnumerable<Video> videos) => videos.Select(v => v.Id).ToArray();
+
+    private static string[] Listed() => Backends.NewestFirst(v => !MobileService.DefaultInstance.VideoService.ReportedVideos.Contains((string)v["Id"]));
+
+    /// <summary>The row a renderer makes for a video, built from the list's own template.</summary>
+    private static ViewCell Row(ListView list, Video video) => (ViewCell)list.TemplatedItems[((IList)list.ItemsSource).IndexOf(video)];
+
+    private static Task TapHeart(ListView list, Video video) => OnMain(() =>
+    {
+        var heart = Row(list, video).View.Descendants().OfType<Image>().Single();
+        ((TapGestureRecognizer)heart.GestureRecognizers[0]).SendTapped(heart);
+    });
+
+    private static async Task PullToRefresh(ListView list)
+    {
+        await OnMain(() =>
+        {
+            list.IsRefreshing = true;
+            list.SendRefreshing();
+        });
+        await Until(() => !list.IsRefreshing);
+    }
+
+    private static async Task<VideosPage> LoadedVideosTab()
+    {
+        var page = await Tab<VideosPage>(0);
+        await Until(() => page.Videos.Count > 0 && !page.ShouldShowActivityIndicator);
+        return page;
+    }
+
+    private static async Task<VideosPage> ShownVideosPage()
+    {
+        var platform = await Platform;
+        var page = await OnMain(() => new VideosPage());
+        await OnMain(() => platform.Show(page));
+        await Until(() => page.Videos.Count > 0 && !page.ShouldShowActivityIndicator);
+        return page;
+    }
+
+    [Fact]
+    public async Task StartShowsFourTabsAndVideosTabLoadsAndRefreshes()
+    {
+        var app = (await Platform).App;
+        Assert.Equal(new[] { "Videos", "Channels", "Favorites", "Recents" }, await OnMain(() => ((MainPage)app.MainPage).Children.Select(c => c.Title).ToArray()));
+        var page = await LoadedVideosTab();
+        var indicator = new List<bool>();
+        page.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(page.ShouldShowActivityIndicator)) indicator.Add(page.ShouldShowActivityIndicator); };
+
+        await PullToRefresh(List(page));
+
+        Assert.Equal(new[] { true, false }, indicator);
+        Assert.Equal(Listed().Take(40), Ids(page.Videos));
+    }
+
+    [Fact]
+    public async Task LastRowAppearingFetchesNextPageUntilAnEmptyPage()
+    {
+        var page = await ShownVideosPage();
+        var list = List(page);
+        var fetches = 0;
+        page.PropertyChanged += (sender, e) => { if (page.ShouldShowActivityIndicator) fetches++; };
+
+        for (var i = 0; i < 3; i++)
+        {
+            await OnMain(() => list.SendCellAppearing(Row(list, page.Videos.Last())));
+            await Until(() => !page.ShouldShowActivityIndicator);
+        }
+
+        Assert.Equal(Listed(), Ids(page.Videos));
+        Assert.Equal(2, fetches);
+    }
+
+    [Fact]
+    public async Task SearchListsMatchesAndClearingListsAll()
+    {
+        var page = await ShownVideosPage();
+        var castles = Listed().Where(id => Backends.Videos.Any(v => (string)v["Id"] == id && ((string)v["Title"]).Contains("Castle"))).ToArray();
+
+        await OnMain(() => page.FindByName<SearchBar>("search").Text = "castle");
+        await OnMain(() => page.FindByName<SearchBar>("search").OnSearchButtonPressed());
+        await Until(() => page.Videos.Count == castles.Length && !page.ShouldShowActivityIndicator);
+        Assert.Equal(castles, Ids(page.Videos));
+
+        await OnMain(() => page.FindByName<SearchBar>("search").Text = "");
+        await Until(() => page.Videos.Count == 40);
+    }
+
+    [Fact]
+    public async Task ChannelsRefreshAndPickOpensChannelVideos()
+    {
+        var page = await Tab<ChannelsPage>(1);
+        await SelectTab(1);
+        await Until(() => page.Channels.Count == 3);
+        await PullToRefresh(List(page, "ChannelsListView"));
+
+        await OnMain(() => List(page, "ChannelsListView").SelectedItem = page.Channels[1]);
+        VideosPage pushed = null;
+        await Until(() => (pushed = page.Navigation.NavigationStack.LastOrDefault() as VideosPage) != null && pushed.Videos.Count > 0);
+
+        Assert.Equal("Survival Diaries", pushed.FindByName<Label>("ChannelLabel").Text);
+        Assert.True(pushed.FindByName<Label>("ChannelLabel").IsVisible);
+        Assert.Equal(Backends.NewestFirst(v => (string)v["ChannelId"] == "c2"), Ids(pushed.Videos));
+    }
+
+    [Fact]
+    public async Task HeartTogglesFavouriteAndFavoritesTabListsIt()
+    {
+        var videos = await LoadedVideosTab();
+        var video = videos.Videos[5];
+        var heart = await OnMain(() => Row(List(videos), video).View.Descendants().OfType<Image>().Single());
+
+        await TapHeart(List(videos), video);
+        Assert.True(video.IsFavorite);
+        Assert.Equal("ic_favorite_selected.png", ((FileImageSource)heart.Source).File);
+
+        var favorites = await Tab<FavoritesPage>(2);
+        await SelectTab(2);
+        var row = await OnMain(() => favorites.Videos.Single(v => v.Id == video.Id));
+        await TapHeart(List(favorites), row);
+
+        Assert.DoesNotContain(favorites.Videos, v => v.Id == video.Id);
+        Assert.DoesNotContain(MobileService.DefaultInstance.FavoritesService.Favorites, v => v.Id == video.Id);
+        await SelectTab(0);
+    }
+
+    [Fact]
+    public async Task PlayingOpensPlayerAddsToRecentsAndSleepClosesIt()
+    {
+        var app = (await Platform).App;
+        var videos = await LoadedVideosTab();
+        var video = videos.Videos[7];
+
+        await OnMain(() => List(videos).SelectedItem = video);
+        var player = await OnMain(() => (VideoPlayerPage)app.MainPage.Navigation.ModalStack.Single());
+        Assert.Equal("ca-app-pub-0000000000000000/0000000000", AdMobInterstitial.LastAdUnit);
+        Assert.Equal($"https://www.youtube-nocookie.com/embed/{video.Id}?rel=0&showinfo=0", ((UrlWebViewSource)player.FindByName<WebView>("webView").Source).Url);
+
+        await OnMain(() => app.SendSleep());
+        await Until(() => app.MainPage.Navigation.ModalStack.Count == 0);
+
+        var recents = await Tab<RecentsPage>(3);
+        await SelectTab(3);
+        Assert.Equal(video.Id, recents.Videos[0].Id);
+        await SelectTab(0);
+
+        await OnMain(() => app.MainPage.Navigation.PushModalAsync(new VideoPlayerPage()));
+        var alert = await NextPrompt<AlertArguments>();
+        Assert.Equal("Couldn't load your video", alert.Message);
+        alert.SetResult(false);
+        await Until(() => app.MainPage.Navigation.ModalStack.Count == 0);
+    }
+
+    [Fact]
+    public async Task ReportAsksReasonAndCancelKeepsVideo()
+    {
+        var videos = await LoadedVideosTab();
+        var video = videos.Videos[2];
+        await OnMain(() => MobileService.DefaultInstance.RecentsService.AddVideoToRecents(video));
+
+        await OnMain(() => ((IMenuItemController)Row(List(videos), video).ContextActions.Single(a => a.Text == "Report")).Activate());
+        var sheet = await NextPrompt<ActionSheetArguments>();
+        Assert.Equal(new[] { "Swearing", "Adult Themes" }, sheet.Buttons);
+        sheet.SetResult("Cancel");
+        await OnMain(() => ((IMenuItemController)Row(List(videos), video).ContextActions[0]).Activate());
+        (await NextPrompt<ActionSheetArguments>()).SetResult("Adult Themes");
+
+        await Until(() => !videos.Videos.Contains(video));
+        Assert.DoesNotContain(MobileService.DefaultInstance.RecentsService.Recents, v => v.Id == video.Id);
+        await PullToRefresh(List(videos));
+        Assert.DoesNotContain(video.Id, Ids(videos.Videos));
+    }
+
+    [Fact]
+    public async Task LoadFailureAlertsAndRetryLoadsAgain()
+    {
+        var videos = await LoadedVideosTab();
+        var url = Backend.Urls.First();
+        await Backend.StopAsync();
+        await OnMain(() => List(videos).SendRefreshing());
+
+        var alert = await NextPrompt<AlertArguments>();
+        Assert.Equal(("Uh oh!", "Oh No! Couldn't load videos", "Retry", "Cancel"), (alert.Title, alert.Message, alert.Accept, alert.Cancel));
+        Backend = await Backends.StartAsync(url);
+        var indicator = new List<bool>();
+        videos.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(videos.ShouldShowActivityIndicator)) indicator.Add(videos.ShouldShowActivityIndicator); };
+        alert.SetResult(true);
+
+        await Until(() => indicator.Count == 2);
+        Assert.Equal(new[] { true, false }, indicator);
+    }
+
+    [Fact]
+    public async Task LayoutFollowsSizeAndIdiomAndDatesRead()
+    {
+        var page = await OnMain(() => new VideosPage());
+        var selector = new VideoTemplateSelector { PhonePortraitTemplate = new DataTemplate(), TabletAndLandscapeTemplate = new DataTemplate() };
+        var row = new ViewCell { BindingContext = page };
+
+        await OnMain(() => page.Layout(new Rectangle(0, 0, 400, 800)));
+        Assert.Equal((Orientation.Portrait, 350), (page.Orientation, page.RowHeight));
+        Assert.Same(selector.PhonePortraitTemplate, selector.SelectTemplate(null, row));
+        await OnMain(() => page.Layout(new Rectangle(0, 0, 800, 400)));
+        Assert.Equal((Orientation.Landscape, 140), (page.Orientation, page.RowHeight));
+        Assert.Same(selector.TabletAndLandscapeTemplate, selector.SelectTemplate(null, row));
+        try
+        {
+            Device.SetIdiom(TargetIdiom.Tablet);
+            await OnMain(() => page.Layout(new Rectangle(0, 0, 600, 900)));
+            Assert.Equal((Orientation.Portrait, 140), (page.Orientation, page.RowHeight));
+            Assert.Same(selector.TabletAndLandscapeTemplate, selector.SelectTemplate(null, row));
+        }
+        finally
+        {
+            Device.SetIdiom(TargetIdiom.Phone);
+        }
+
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        var now = DateTimeOffset.Now;
+        Assert.Equal("Today at " + now.ToString("h:mm tt"), new Video { PublishedDate = now }.Date);
+        Assert.StartsWith("Yesterday at ", new Video { PublishedDate = now.AddDays(-1) }.Date);
+        Assert.Equal("5 January 2026 3:30 PM", new Video { PublishedDate = new DateTimeOffset(2026, 1, 5, 15, 30, 0, TimeSpan.Zero) }.Date);
+    }
+}
