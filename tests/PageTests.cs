@@ -170,7 +170,7 @@ public class PageTests
     }
 
     [Fact]
-    public async Task ReportAsksReasonAndCancelKeepsVideo()
+    public async Task ReportAsksReasonCancelKeepsVideoAndReasonRemovesIt()
     {
         var videos = await LoadedVideosTab();
         var video = videos.Videos[2];
@@ -180,11 +180,17 @@ public class PageTests
         var sheet = await NextPrompt<ActionSheetArguments>();
         Assert.Equal(new[] { "Swearing", "Adult Themes" }, sheet.Buttons);
         sheet.SetResult("Cancel");
-        await OnMain(() => ((IMenuItemController)Row(List(videos), video).ContextActions[0]).Activate());
+        Assert.Contains(video, videos.Videos);
+
+        var recents = await Tab<RecentsPage>(3);
+        await SelectTab(3);
+        var row = await OnMain(() => recents.Videos.Single(v => v.Id == video.Id));
+        await OnMain(() => ((IMenuItemController)Row(List(recents), row).ContextActions[0]).Activate());
         (await NextPrompt<ActionSheetArguments>()).SetResult("Adult Themes");
 
-        await Until(() => !videos.Videos.Contains(video));
+        await Until(() => !recents.Videos.Contains(row));
         Assert.DoesNotContain(MobileService.DefaultInstance.RecentsService.Recents, v => v.Id == video.Id);
+        await SelectTab(0);
         await PullToRefresh(List(videos));
         Assert.DoesNotContain(video.Id, Ids(videos.Videos));
     }
