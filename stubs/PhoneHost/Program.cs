@@ -1,6 +1,7 @@
 /*
  * The start of the phone host stand-in: runs App against the backend that ENDERFLIX_SERVICE_URL
- * names, prints the tab titles and the titles the Videos tab lists once it has loaded, then ends.
+ * names, prints the tab titles and the titles the Videos tab lists once it has loaded, then sends
+ * the app to sleep and ends.
  * When loading fails it prints the alert's text and ends non-zero.
  */
 using System;
@@ -18,7 +19,7 @@ MessagingCenter.Subscribe<Page, AlertArguments>(ended, Page.AlertSignalName, (pa
     ended.TrySetResult(1);
 });
 
-await PhonePlatform.StartAsync(app =>
+var platform = await PhonePlatform.StartAsync(app =>
 {
     var tabs = (MainPage)app.MainPage;
     var videosPage = (VideosPage)((NavigationPage)tabs.Children[0]).CurrentPage;
@@ -39,4 +40,12 @@ await PhonePlatform.StartAsync(app =>
         }
     };
 });
-return await ended.Task;
+var exitCode = await ended.Task;
+
+// The app leaves the screen as the start ends.
+await platform.Run(() =>
+{
+    platform.App.SendSleep();
+    return Task.CompletedTask;
+});
+return exitCode;
