@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -6,6 +7,7 @@ using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using quameRia.Enderflix.Client.Azure;
 using quameRia.Enderflix.Client.Forms;
+using quameRia.Enderflix.Client.Model;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,6 +19,8 @@ public static class Backends
 
     public static string[] NewestFirst(Func<JToken, bool> where) =>
         Videos.Where(where).OrderByDescending(v => (DateTime)v["PublishedDate"]).Select(v => (string)v["Id"]).ToArray();
+
+    public static string[] Ids(IEnumerable<Video> videos) => videos.Select(v => v.Id).ToArray();
 
     public static async Task<WebApplication> StartAsync(string url = "http://127.0.0.1:0")
     {

@@ -8,6 +8,7 @@ using quameRia.Enderflix.Client.Azure;
 using quameRia.Enderflix.Client.Controller;
 using quameRia.Enderflix.Client.Model;
 using Xunit;
+using static Backends;
 
 /// <summary>The controllers and services against a backend stand-in, run on a main-thread loop as on a phone.</summary>
 public class ControllerTests : IAsyncLifetime
@@ -23,8 +24,6 @@ public class ControllerTests : IAsyncLifetime
     }
 
     public async Task DisposeAsync() => await _backend.DisposeAsync();
-
-    private static List<string> Ids(IEnumerable<Video> videos) => videos.Select(v => v.Id).ToList();
 
     [Fact]
     public Task VideosNewestFirstWithFavouritesMarked() => _mainThread.Run(async () =>

@@ -10,14 +10,13 @@ using quameRia.Enderflix.Client.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static Backends;
 using static Phone;
 
 /// <summary>The jobs of the screens, through the app's pages on the phone host stand-in.</summary>
 public class PageTests
 {
     private static ListView List(Page page, string name = "VideoListView") => page.FindByName<ListView>(name);
-
-    private static string[] Ids(IEnumerable<Video> videos) => videos.Select(v => v.Id).ToArray();
 
     private static string[] Listed() => Backends.NewestFirst(v => !MobileService.DefaultInstance.VideoService.ReportedVideos.Contains((string)v["Id"]));
 
@@ -40,20 +39,28 @@ public class PageTests
         await Until(() => !list.IsRefreshing);
     }
 
-    private static async Task<VideosPage> LoadedVideosTab()
+    private static async Task<VideosPage> Loaded(VideosPage page)
     {
-        var page = await Tab<VideosPage>(0);
         await Until(() => page.Videos.Count > 0 && !page.ShouldShowActivityIndicator);
         return page;
     }
+
+    private static async Task<VideosPage> LoadedVideosTab() => await Loaded(await Tab<VideosPage>(0));
 
     private static async Task<VideosPage> ShownVideosPage()
     {
         var platform = await Platform;
         var page = await OnMain(() => new VideosPage());
         await OnMain(() => platform.Show(page));
-        await Until(() => page.Videos.Count > 0 && !page.ShouldShowActivityIndicator);
-        return page;
+        return await Loaded(page);
+    }
+
+    /// <summary>The values the activity indicator takes from now on.</summary>
+    private static List<bool> IndicatorValues(VideosPage page)
+    {
+        var values = new List<bool>();
+        page.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(page.ShouldShowActivityIndicator)) values.Add(page.ShouldShowActivityIndicator); };
+        return values;
     }
 
     [Fact]
@@ -62,8 +69,7 @@ public class PageTests
         var app = (await Platform).App;
         Assert.Equal(new[] { "Videos", "Channels", "Favorites", "Recents" }, await OnMain(() => ((MainPage)app.MainPage).Children.Select(c => c.Title).ToArray()));
         var page = await LoadedVideosTab();
-        var indicator = new List<bool>();
-        page.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(page.ShouldShowActivityIndicator)) indicator.Add(page.ShouldShowActivityIndicator); };
+        var indicator = IndicatorValues(page);
 
         await PullToRefresh(List(page));
 
@@ -206,8 +212,7 @@ public class PageTests
         var alert = await NextPrompt<AlertArguments>();
         Assert.Equal(("Uh oh!", "Oh No! Couldn't load videos", "Retry", "Cancel"), (alert.Title, alert.Message, alert.Accept, alert.Cancel));
         Backend = await Backends.StartAsync(url);
-        var indicator = new List<bool>();
-        videos.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(videos.ShouldShowActivityIndicator)) indicator.Add(videos.ShouldShowActivityIndicator); };
+        var indicator = IndicatorValues(videos);
         alert.SetResult(true);
 
         await Until(() => indicator.Count == 2);

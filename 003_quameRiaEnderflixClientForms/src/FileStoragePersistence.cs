@@ -27,7 +27,7 @@ namespace quameRia.Enderflix.Client.Forms
 
         public T Load<T>(string key) where T : new()
         {
-            var path = Path.Combine(_folder, key + ".json");
+            var path = PathOf(key);
 
             return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path)) : new T();
         }
@@ -35,7 +35,12 @@ namespace quameRia.Enderflix.Client.Forms
         public void Save<T>(T item, string key)
         {
             Directory.CreateDirectory(_folder);
-            File.WriteAllText(Path.Combine(_folder, key + ".json"), JsonConvert.SerializeObject(item));
+            File.WriteAllText(PathOf(key), JsonConvert.SerializeObject(item));
+        }
+
+        private string PathOf(string key)
+        {
+            return Path.Combine(_folder, key + ".json");
         }
     }
 }
