@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using PhoneHost;
@@ -68,6 +69,20 @@ public class ControllerTests : IAsyncLifetime
     });
 
     [Fact]
+    public async Task RefreshStartedOffTheMainLoopLetsTheNextOneRun()
+    {
+        var controller = new VideosController(_service);
+        Task first = null;
+        var caller = new Thread(() => first = controller.RefreshAsync());
+        caller.Start();
+        caller.Join();
+        await first;
+
+        await controller.RefreshAsync().WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal(40, controller.Videos.Count);
+    }
+
+    [Fact]
     public async Task ChannelsListed()
     {
         var controller = new ChannelsController(_service);
@@ -76,7 +91,7 @@ public class ControllerTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task PopularPagesMostViewedAndKeepsListOnFailure()
+    public Task PopularPagesMostViewedAndKeepsListAndPageOnFailure() => _mainThread.Run(async () =>
     {
         var mostViewed = Backends.Videos.OrderByDescending(v => (long)v["Views"]).Select(v => (string)v["Id"]).ToList();
         var controller = new PopularController(_service);
@@ -90,11 +105,22 @@ public class ControllerTests : IAsyncLifetime
         await controller.GetNextPage();
         Assert.Equal(mostViewed.Take(40), Ids(controller.Videos));
 
-        await _backend.StopAsync();
+        var videos = new VideosController(_service);
+        await videos.RefreshAsync();
+
+        var url = _backend.Urls.First();
+        await _backend.DisposeAsync();
         await controller.RefreshAsync();
+        await videos.RefreshAsync();
         Assert.Equal("Oh No! Couldn't load videos", error);
         Assert.Equal(mostViewed.Take(40), Ids(controller.Videos));
-    }
+
+        _backend = await Backends.StartAsync(url);
+        await controller.GetNextPage();
+        await videos.GetNextPage();
+        Assert.Equal(mostViewed.Take(60), Ids(controller.Videos));
+        Assert.Equal(Backends.NewestFirst(v => true), Ids(videos.Videos));
+    });
 
     [Fact]
     public Task ReportRemovesVideoEverywhereAndChangesHash() => _mainThread.Run(async () =>

@@ -29,6 +29,7 @@ namespace quameRia.Enderflix.Client.Controller
 		public async Task RefreshAsync()
 		{
 			RaiseCommunicationStarted("Loading videos");
+			int currentPage = CurrentPage;
 			CurrentPage = 1;
 
 			try
@@ -43,6 +44,8 @@ namespace quameRia.Enderflix.Client.Controller
 			}
 			catch
 			{
+				// The old list stays, so the page after it stays next as well.
+				CurrentPage = currentPage;
 				RaiseError("Oh No! Couldn't load videos");
 			}
 		}

@@ -11,7 +11,7 @@ namespace quameRia.Enderflix.Client.Controller
     public class VideosController : ControllerBase
     {
         private const int MAX_RETRIES = 3;
-        private static object _lock = new object();
+        private static SemaphoreSlim _lock = new SemaphoreSlim(1, 1);
 
         public VideosController(MobileServiceBase service)
             : base(service)
@@ -46,7 +46,9 @@ namespace quameRia.Enderflix.Client.Controller
 
         public async Task RefreshAsync(int retryCount = 0)
         {
-            Monitor.Enter(_lock);
+            // Retries run inside the first call, which holds the lock for them.
+            if (retryCount == 0) await _lock.WaitAsync();
+            var currentPage = this.CurrentPage;
             try
             {
                 this.RaiseCommunicationStarted("Loading videos");
@@ -58,6 +60,7 @@ namespace quameRia.Enderflix.Client.Controller
             }
             catch (Exception ex)
             {
+                this.CurrentPage = currentPage;
                 var newRetryCount = retryCount + 1;
                 if (retryCount < MAX_RETRIES)
                 {
@@ -69,7 +72,7 @@ namespace quameRia.Enderflix.Client.Controller
                 }
             }
 
-            Monitor.Exit(_lock);
+            if (retryCount == 0) _lock.Release();
         }
 
         public async Task GetNextPage(int retryCount = 0)
