@@ -248,6 +248,6 @@ public class PageTests
         var now = DateTimeOffset.Now;
         Assert.Equal("Today at " + now.ToString("h:mm tt"), new Video { PublishedDate = now }.Date);
         Assert.StartsWith("Yesterday at ", new Video { PublishedDate = now.AddDays(-1) }.Date);
-        Assert.Equal("5 January 2026 3:30 PM", new Video { PublishedDate = new DateTimeOffset(2026, 1, 5, 15, 30, 0, TimeSpan.Zero) }.Date);
+        Assert.Equal("5 January 2026 3:30 PM", new Video { PublishedDate = new DateTimeOffset(new DateTime(2026, 1, 5, 15, 30, 0)) }.Date);
     }
 }

@@ -24,16 +24,17 @@ namespace quameRia.Enderflix.Client.Model
         {
             get
             {
-                if(PublishedDate.Date == DateTime.Now.Date)
+                var published = PublishedDate.ToLocalTime();
+                if(published.Date == DateTime.Now.Date)
                 {
-                    return "Today at " + PublishedDate.ToString("h:mm tt");
+                    return "Today at " + published.ToString("h:mm tt");
                 }
-                else if(PublishedDate.Date == DateTime.Now.Date.AddDays(-1))
+                else if(published.Date == DateTime.Now.Date.AddDays(-1))
                 {
-                    return "Yesterday at " + PublishedDate.ToString("h:mm tt");
+                    return "Yesterday at " + published.ToString("h:mm tt");
                 }
 
-                return PublishedDate.ToString("d MMMM yyyy h:mm tt");
+                return published.ToString("d MMMM yyyy h:mm tt");
             }
         }
 
