@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using PhoneHost;
 using quameRia.Enderflix.Client.Forms;
 using quameRia.Enderflix.Client.Model;
@@ -18,7 +20,8 @@ public class PageTests
 {
     private static ListView List(Page page, string name = "VideoListView") => page.FindByName<ListView>(name);
 
-    private static string[] Listed() => Backends.NewestFirst(v => !MobileService.DefaultInstance.VideoService.ReportedVideos.Contains((string)v["Id"]));
+    private static string[] Listed(Func<JToken, bool> where = null) =>
+        Backends.NewestFirst(v => (where == null || where(v)) && !MobileService.DefaultInstance.VideoService.ReportedVideos.Contains((string)v["Id"]));
 
     /// <summary>The row a renderer makes for a video, built from the list's own template.</summary>
     private static ViewCell Row(ListView list, Video video) => (ViewCell)list.TemplatedItems[((IList)list.ItemsSource).IndexOf(video)];
@@ -63,6 +66,23 @@ public class PageTests
         return values;
     }
 
+    private static async Task<ActionSheetArguments> Report(ListView list, Video video, string reason)
+    {
+        await OnMain(() => ((IMenuItemController)Row(list, video).ContextActions.Single(a => a.Text == "Report")).Activate());
+        var sheet = await NextPrompt<ActionSheetArguments>();
+        sheet.SetResult(reason);
+        return sheet;
+    }
+
+    /// <summary>Whether the collection or the page has since been changed off the main thread.</summary>
+    private static Func<bool> ChangedOffMain(INotifyCollectionChanged collection, Page page)
+    {
+        var offMain = false;
+        collection.CollectionChanged += (sender, e) => offMain |= Device.IsInvokeRequired;
+        page.PropertyChanged += (sender, e) => offMain |= Device.IsInvokeRequired;
+        return () => offMain;
+    }
+
     [Fact]
     public async Task StartShowsFourTabsAndVideosTabLoadsAndRefreshes()
     {
@@ -99,7 +119,7 @@ public class PageTests
     public async Task SearchListsMatchesAndClearingListsAll()
     {
         var page = await ShownVideosPage();
-        var castles = Listed().Where(id => Backends.Videos.Any(v => (string)v["Id"] == id && ((string)v["Title"]).Contains("Castle"))).ToArray();
+        var castles = Listed(v => ((string)v["Title"]).Contains("Castle"));
 
         await OnMain(() => page.FindByName<SearchBar>("search").Text = "castle");
         await OnMain(() => page.FindByName<SearchBar>("search").OnSearchButtonPressed());
@@ -111,12 +131,21 @@ public class PageTests
     }
 
     [Fact]
-    public async Task ChannelsRefreshAndPickOpensChannelVideos()
+    public async Task ChannelsRefreshFailureAlertsAndPickOpensChannelVideos()
     {
         var page = await Tab<ChannelsPage>(1);
+        var offMain = ChangedOffMain(page.Channels, page);
         await SelectTab(1);
         await Until(() => page.Channels.Count == 3);
         await PullToRefresh(List(page, "ChannelsListView"));
+
+        var restartBackend = await StopBackend();
+        await OnMain(() => List(page, "ChannelsListView").SendRefreshing());
+        var alert = await NextPrompt<AlertArguments>();
+        Assert.Equal("Oops. Couldn't load the channels", alert.Message);
+        await restartBackend();
+        alert.SetResult(false);
+        Assert.False(offMain());
 
         await OnMain(() => List(page, "ChannelsListView").SelectedItem = page.Channels[1]);
         VideosPage pushed = null;
@@ -124,7 +153,7 @@ public class PageTests
 
         Assert.Equal("Survival Diaries", pushed.FindByName<Label>("ChannelLabel").Text);
         Assert.True(pushed.FindByName<Label>("ChannelLabel").IsVisible);
-        Assert.Equal(Backends.NewestFirst(v => (string)v["ChannelId"] == "c2"), Ids(pushed.Videos));
+        Assert.Equal(Listed(v => (string)v["ChannelId"] == "c2"), Ids(pushed.Videos));
     }
 
     [Fact]
@@ -162,6 +191,8 @@ public class PageTests
 
         await OnMain(() => app.SendSleep());
         await Until(() => app.MainPage.Navigation.ModalStack.Count == 0);
+        await OnMain(() => List(videos).SelectedItem = null);
+        Assert.Empty(app.MainPage.Navigation.ModalStack);
 
         var recents = await Tab<RecentsPage>(3);
         await SelectTab(3);
@@ -176,42 +207,60 @@ public class PageTests
     }
 
     [Fact]
-    public async Task ReportAsksReasonCancelKeepsVideoAndReasonRemovesIt()
+    public async Task ReportAsksReasonCancelKeepsVideoFailureAlertsAndReasonRemovesIt()
     {
         var videos = await LoadedVideosTab();
         var video = videos.Videos[2];
         await OnMain(() => MobileService.DefaultInstance.RecentsService.AddVideoToRecents(video));
 
-        await OnMain(() => ((IMenuItemController)Row(List(videos), video).ContextActions.Single(a => a.Text == "Report")).Activate());
-        var sheet = await NextPrompt<ActionSheetArguments>();
+        var favourite = videos.Videos[3];
+        await OnMain(() => MobileService.DefaultInstance.FavoritesService.AddVideoToFavorites(favourite));
+
+        var sheet = await Report(List(videos), video, "Cancel");
         Assert.Equal(new[] { "Swearing", "Adult Themes" }, sheet.Buttons);
-        sheet.SetResult("Cancel");
         Assert.Contains(video, videos.Videos);
+
+        var restartBackend = await StopBackend();
+        await Report(List(videos), video, "Swearing");
+        var alert = await NextPrompt<AlertArguments>();
+        Assert.Equal(("Uh oh!", "Couldn't report this video"), (alert.Title, alert.Message));
+        alert.SetResult(false);
+        Assert.Contains(video, videos.Videos);
+        await restartBackend();
 
         var recents = await Tab<RecentsPage>(3);
         await SelectTab(3);
+        var offMain = ChangedOffMain(recents.Videos, recents);
         var row = await OnMain(() => recents.Videos.Single(v => v.Id == video.Id));
-        await OnMain(() => ((IMenuItemController)Row(List(recents), row).ContextActions[0]).Activate());
-        (await NextPrompt<ActionSheetArguments>()).SetResult("Adult Themes");
-
+        await Report(List(recents), row, "Adult Themes");
         await Until(() => !recents.Videos.Contains(row));
         Assert.DoesNotContain(MobileService.DefaultInstance.RecentsService.Recents, v => v.Id == video.Id);
+        Assert.False(offMain());
+
+        var favorites = await Tab<FavoritesPage>(2);
+        await SelectTab(2);
+        offMain = ChangedOffMain(favorites.Videos, favorites);
+        row = await OnMain(() => favorites.Videos.Single(v => v.Id == favourite.Id));
+        await Report(List(favorites), row, "Swearing");
+        await Until(() => !favorites.Videos.Contains(row));
+        Assert.False(offMain());
+
         await SelectTab(0);
         await PullToRefresh(List(videos));
         Assert.DoesNotContain(video.Id, Ids(videos.Videos));
+        Assert.DoesNotContain(favourite.Id, Ids(videos.Videos));
     }
 
     [Fact]
     public async Task LoadFailureAlertsAndRetryLoadsAgain()
     {
         var videos = await LoadedVideosTab();
-        var url = Backend.Urls.First();
-        await Backend.StopAsync();
+        var restartBackend = await StopBackend();
         await OnMain(() => List(videos).SendRefreshing());
 
         var alert = await NextPrompt<AlertArguments>();
         Assert.Equal(("Uh oh!", "Oh No! Couldn't load videos", "Retry", "Cancel"), (alert.Title, alert.Message, alert.Accept, alert.Cancel));
-        Backend = await Backends.StartAsync(url);
+        await restartBackend();
         var indicator = IndicatorValues(videos);
         alert.SetResult(true);
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using PhoneHost;
@@ -30,6 +31,20 @@ public static class Phone
         MessagingCenter.Subscribe<Page, AlertArguments>(Prompts, Page.AlertSignalName, (page, alert) => Prompts.Enqueue(alert));
         MessagingCenter.Subscribe<Page, ActionSheetArguments>(Prompts, Page.ActionSheetSignalName, (page, sheet) => Prompts.Enqueue(sheet));
         return await PhonePlatform.StartAsync();
+    }
+
+    /// <summary>Stops the backend; the restart it returns brings it back on its address, told of the app's reports again.</summary>
+    public static async Task<Func<Task>> StopBackend()
+    {
+        var url = Backend.Urls.First();
+        await Backend.StopAsync();
+        return async () =>
+        {
+            Backend = await Backends.StartAsync(url);
+            using var client = new HttpClient();
+            foreach (var id in MobileService.DefaultInstance.VideoService.ReportedVideos)
+                (await client.PostAsync($"{url}/api/ReportVideo?id={id}&reason=Swearing", null)).EnsureSuccessStatusCode();
+        };
     }
 
     public static async Task<T> OnMain<T>(Func<T> work)

@@ -53,10 +53,10 @@ namespace quameRia.Enderflix.Client.Forms
                     }
                 };
 
-            this._controller.CommunicationStarted += (sender, e) =>
+            this._controller.CommunicationStarted += (sender, e) => Device.BeginInvokeOnMainThread(() =>
                 {
                     this.ShouldShowActivityIndicator = true;
-                };
+                });
 
             this._controller.CommunicationComplete += (sender, e) =>
                 {
@@ -64,12 +64,12 @@ namespace quameRia.Enderflix.Client.Forms
                         {
                             this.ChannelsListView.EndRefresh();
                             this.ShouldShowActivityIndicator = false;
+                            this.Channels.Clear();
+                            this.Channels.InsertRange(this._controller.Channels);
                         });
-                    this.Channels.Clear();
-                    this.Channels.InsertRange(this._controller.Channels);
                 };
 
-            this._controller.Error += async (sender, e) =>
+            this._controller.Error += (sender, e) => Device.BeginInvokeOnMainThread(async () =>
                 {
                     this.ChannelsListView.EndRefresh();
                     this.ShouldShowActivityIndicator = false;
@@ -79,7 +79,7 @@ namespace quameRia.Enderflix.Client.Forms
                     {
                         await this._controller.RefreshAsync(0);
                     }
-                };
+                });
         }
 
         public RangeEnabledObservableCollection<Channel> Channels { get; private set; }

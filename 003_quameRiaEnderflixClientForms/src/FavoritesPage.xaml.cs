@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using quameRia.Enderflix.Client.Azure;
 using quameRia.Enderflix.Client.Controller;
@@ -41,14 +42,20 @@ namespace quameRia.Enderflix.Client.Forms
                 {
                     await this._controller.ReportVideo(video, reason).ContinueWith(arg =>
                     {
+                        if (arg.IsFaulted || arg.IsCanceled)
+                        {
+                            this.DisplayAlert("Uh oh!", "Couldn't report this video", "OK");
+                            return;
+                        }
                         this.Videos.Remove(video);
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
             });
 
             this.VideoListView.ItemSelected += (sender, e) =>
             {
                 Video video = VideoListView.SelectedItem as Video;
+                if (video == null) return;
                 VideoPlayerPage videoPayerPage = new VideoPlayerPage();
                 videoPayerPage.Video = video;
                 this.Navigation.PushModalAsync(videoPayerPage);

@@ -2,6 +2,7 @@ namespace quameRia.Enderflix.Client.Forms
 {
     using System;
     using System.Linq;
+    using System.Threading.Tasks;
     using System.Windows.Input;
 
     using quameRia.Enderflix.Client.Azure;
@@ -51,8 +52,13 @@ namespace quameRia.Enderflix.Client.Forms
                 {
                     await this._controller.ReportVideo(video, action).ContinueWith((task) =>
                     {
+                        if (task.IsFaulted || task.IsCanceled)
+                        {
+                            this.DisplayAlert("Uh oh!", "Couldn't report this video", "OK");
+                            return;
+                        }
                         this.Videos.Remove(video);
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
 
                 }
             });
@@ -68,6 +74,7 @@ namespace quameRia.Enderflix.Client.Forms
             this.VideoListView.ItemSelected += (sender, e) =>
                 {
                     Video video = this.VideoListView.SelectedItem as Video;
+                    if (video == null) return;
 
                     var page = new VideoPlayerPage();
 
