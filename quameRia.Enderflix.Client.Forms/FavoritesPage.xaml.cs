@@ -56,9 +56,9 @@ namespace quameRia.Enderflix.Client.Forms
             {
                 Video video = VideoListView.SelectedItem as Video;
                 if (video == null) return;
-                VideoPlayerPage videoPayerPage = new VideoPlayerPage();
-                videoPayerPage.Video = video;
-                this.Navigation.PushModalAsync(videoPayerPage);
+                VideoPlayerPage videoPlayerPage = new VideoPlayerPage();
+                videoPlayerPage.Video = video;
+                this.Navigation.PushModalAsync(videoPlayerPage);
             };
         }
 
