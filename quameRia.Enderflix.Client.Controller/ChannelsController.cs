@@ -27,7 +27,7 @@ namespace quameRia.Enderflix.Client.Controller
                 this.Channels = channels.ToList();
                 this.RaiseCommunicationComplete();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 var newRetryCount = retryCount + 1;
                 if (retryCount < MAX_RETRIES)

@@ -58,7 +58,7 @@ namespace quameRia.Enderflix.Client.Controller
                 this.Videos.AddRange(videos);
                 this.RaiseCommunicationComplete();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 this.CurrentPage = currentPage;
                 var newRetryCount = retryCount + 1;
@@ -86,7 +86,7 @@ namespace quameRia.Enderflix.Client.Controller
                 this.Videos.AddRange(videos);
                 this.RaiseCommunicationComplete();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 var newRetryCount = retryCount + 1;
                 if (retryCount < MAX_RETRIES)

@@ -27,7 +27,7 @@ namespace quameRia.Enderflix.Client.Forms
 
             this.BindingContext = this;
 
-            this._controller = new ChannelsController((MobileServiceBase)MobileService.DefaultInstance);
+            this._controller = new ChannelsController(MobileService.DefaultInstance);
 
             this.OnRefreshCommand = new Command(() =>
                 {

@@ -63,7 +63,7 @@ namespace quameRia.Enderflix.Client.Forms
                 }
             });
 
-            this._controller = new VideosController((MobileServiceBase)MobileService.DefaultInstance);
+            this._controller = new VideosController(MobileService.DefaultInstance);
 
             this.Videos = new RangeEnabledObservableCollection<Video>();          
 
