@@ -15,7 +15,7 @@ using Xunit;
 using static Backends;
 using static Phone;
 
-/// <summary>The jobs of the screens, through the app's pages on the phone host stand-in.</summary>
+/// <summary>What each screen does, through the app's pages on the phone host stand-in.</summary>
 public class PageTests
 {
     private static ListView List(Page page, string name = "VideoListView") => page.FindByName<ListView>(name);
